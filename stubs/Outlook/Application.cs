@@ -143,9 +143,10 @@ namespace Microsoft.Office.Interop.Outlook
             {
                 throw new COMException("The mail has no recipient.");
             }
-            foreach (string name in names.Where(n => !Regex.IsMatch(n, @"^[^@\s]+@[^@\s]+$")))
+            string notAnAddress = names.FirstOrDefault(n => !Regex.IsMatch(n, @"^[^@\s]+@[^@\s]+$"));
+            if (notAnAddress != null)
             {
-                throw new COMException("'" + name + "' is not an e-mail address.");
+                throw new COMException("'" + notAnAddress + "' is not an e-mail address.");
             }
             Save();
             File.Move(Path.Combine(Root, Folder, FileName), Path.Combine(Root, "Outbox", FileName));
@@ -253,7 +254,7 @@ namespace Microsoft.Office.Interop.Outlook
         public IEnumerator GetEnumerator()
         {
             string[] lines = File.Exists(_file) ? File.ReadAllLines(_file) : new string[0];
-            return lines.Where(l => l.Trim() != "").Select(l => (Account)new SmtpAccount(l.Trim())).GetEnumerator();
+            return lines.Select(l => l.Trim()).Where(l => l != "").Select(l => (Account)new SmtpAccount(l)).GetEnumerator();
         }
     }
 
