@@ -267,8 +267,8 @@ namespace MailExport
             // The item is saved before the send decision, so a save-only call still leaves a
             // stored item behind.
             objMail.Close(OlInspectorClose.olSave);
-            // The COM release sits in this branch's finally block, so it runs only when a send was
-            // attempted.
+            // A sent item is released in the finally block and a save-only item in the else
+            // branch.
             if (saveOnly != true)
             {
                 try
@@ -284,6 +284,11 @@ namespace MailExport
                     Marshal.FinalReleaseComObject(objMail);
                     objMail = null;
                 }
+            }
+            else
+            {
+                Marshal.FinalReleaseComObject(objMail);
+                objMail = null;
             }
         }
 
@@ -338,7 +343,7 @@ namespace MailExport
             // Closing with olSave stores the item and closes the inspector that Display opened,
             // before any send happens.
             objMail.Close(OlInspectorClose.olSave);
-            // As in SendSingleMessage, the item is released only when Send is attempted.
+            // As in SendSingleMessage, the item is released whether it is sent or only saved.
             if (saveOnly != true)
             {
                 try
@@ -354,6 +359,11 @@ namespace MailExport
                     Marshal.FinalReleaseComObject(objMail);
                     objMail = null;
                 }
+            }
+            else
+            {
+                Marshal.FinalReleaseComObject(objMail);
+                objMail = null;
             }
         }
 
@@ -431,6 +441,11 @@ namespace MailExport
                     objMail = null;
                 }
             }
+            else
+            {
+                Marshal.FinalReleaseComObject(objMail);
+                objMail = null;
+            }
         }
 
 
@@ -490,9 +505,9 @@ namespace MailExport
                     strBody = xmlN1.Attributes["BodyMessage"].Value.ToString();  //message body for the single part of the mail with this recipient
                     strAttachment = strExportFileName + xmlN1.Attributes["FileName"].Value.ToString();  //attachment that needs to be attached to this message
                     strToAddress = xmlN1.Attributes["ToAddress"].Value.ToString();  //to address of this message
-                    // Splits on commas with no trimming. An empty attribute gives one empty entry,
-                    // which resolves to the folder itself and fails File.Exists, and "a.pdf,
-                    // b.pdf" gives " b.pdf" with a leading space.
+                    // Splits on commas; each entry is trimmed below, so "a.pdf, b.pdf" gives
+                    // "b.pdf". An empty attribute gives one empty entry, which resolves to the
+                    // folder itself and fails File.Exists.
                     arrAttachments = xmlN1.Attributes["SingleMsgAttachments"].Value.ToString().Split(',');  //a list of the single message attachments that are to be attached
                     // Convert.ToBoolean accepts "True" or "False" in any letter case; any other
                     // text throws a FormatException and stops the batch.
@@ -538,6 +553,7 @@ namespace MailExport
                     {
                         for(int i = 0;i < arrAttachments.Length;i++)
                         {
+                            arrAttachments[i] = arrAttachments[i].Trim();
                             // Each entry is resolved against the export folder and skipped if the
                             // file is absent. Finding any one file sets blnAttachmentStatus, and
                             // the display name is the full path.
@@ -582,8 +598,8 @@ namespace MailExport
                         if (saveOnly != true)
                         {
                             // An empty To property is reported as an invalid address and the saved
-                            // item is not sent. A COMException from Send here is not caught, so it
-                            // leaves the loop and no report is generated.
+                            // item is not sent. A COMException from Send is reported on this row,
+                            // and the batch goes on.
                             if (objMail.To == "")
                             {
                                 objReportLine.Mailed = false;
@@ -591,8 +607,16 @@ namespace MailExport
                             }
                             else
                             {
-                                objMail.Send();
-                                objReportLine.Mailed = true;
+                                try
+                                {
+                                    objMail.Send();
+                                    objReportLine.Mailed = true;
+                                }
+                                catch (System.Runtime.InteropServices.COMException ex)
+                                {
+                                    objReportLine.Mailed = false;
+                                    objReportLine.MailErrorMessage = ex.Message;
+                                }
                             }
                         }
                         else

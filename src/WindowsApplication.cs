@@ -6,6 +6,7 @@
  * the full file name as InstallPath + Name + ".exe", so the name is kept without its extension.
  */
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Diagnostics;
@@ -68,6 +69,13 @@ namespace MailExport
             if (!(rk == null))
             {
                  installPath = rk.GetValue("Path", "").ToString();
+                 // The Path value is usually written without a trailing backslash, and LaunchApp
+                 // appends the file name directly.
+                 if (installPath != "" && !installPath.EndsWith(@"\"))
+                 {
+                     installPath += @"\";
+                 }
+                 rk.Close();
             }
             if (installPath == "")
             {
@@ -82,7 +90,7 @@ namespace MailExport
                             appspath = currentDrive.RootDirectory.ToString() + "Program Files\\";
                             // The recursive search covers every folder under Program Files and can
                             // take a long time on a large drive.
-                            exePath = Directory.GetFiles(appspath, _name + ".exe", SearchOption.AllDirectories);
+                            exePath = FindFiles(appspath, _name + ".exe");
                             // Program Files (x86) is searched only when Program Files held no
                             // match.
                             if (exePath.Length == 0)
@@ -90,7 +98,7 @@ namespace MailExport
                                 if (Directory.Exists(currentDrive.RootDirectory.ToString() + "Program Files (x86)\\"))
                                 {
                                     appspath = currentDrive.RootDirectory.ToString() + "Program Files (x86)\\";
-                                    exePath = Directory.GetFiles(appspath, _name + ".exe", SearchOption.AllDirectories);
+                                    exePath = FindFiles(appspath, _name + ".exe");
                                 }
                             }
                         }
@@ -109,6 +117,28 @@ namespace MailExport
                 }
             }
             return installPath;
+        }
+
+        /// <summary>
+        /// Finds fileName in folder and all its subfolders, as Directory.GetFiles with
+        /// AllDirectories does, but skips a subfolder the user cannot read instead of failing the
+        /// whole search.
+        /// </summary>
+        private static string[] FindFiles(string folder, string fileName)
+        {
+            List<string> found = new List<string>();
+            try
+            {
+                found.AddRange(Directory.GetFiles(folder, fileName));
+                foreach (string subFolder in Directory.GetDirectories(folder))
+                {
+                    found.AddRange(FindFiles(subFolder, fileName));
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+            return found.ToArray();
         }
 
         public bool AppRunning()

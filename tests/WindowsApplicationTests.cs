@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace MailExport.Tests
@@ -33,6 +34,24 @@ namespace MailExport.Tests
 
             Assert.True(app.LaunchApp(true));
             Assert.True(app.AppRunning());
+        }
+
+        [Fact]
+        public void LaunchAppStartsAProgramRegisteredWithoutATrailingSeparator()
+        {
+            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\outlook.EXE", true);
+            string path = key.GetValue("Path").ToString();
+            key.SetValue("Path", path.TrimEnd('/'));
+            try
+            {
+                Outlook.Stop();
+                Assert.True(new WindowsApplication("outlook").LaunchApp(true));
+                Assert.True(new WindowsApplication("outlook").AppRunning());
+            }
+            finally
+            {
+                key.SetValue("Path", path);
+            }
         }
 
         [Fact]
