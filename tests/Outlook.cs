@@ -20,6 +20,12 @@ namespace MailExport.Tests
                 process.Kill();
                 process.WaitForExit();
             }
+            // WaitForExit returns at once for a program that this process did not start, such as
+            // one an earlier run left behind; it stays listed for a while after it is killed.
+            for (int i = 0; i < 200 && Process.GetProcessesByName("outlook").Length > 0; i++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
         }
 
         /// <summary>
