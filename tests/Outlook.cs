@@ -13,6 +13,8 @@ namespace MailExport.Tests
     [CollectionDefinition("Outlook")]
     public class Outlook : ICollectionFixture<Outlook>, IDisposable
     {
+        public const string AppPaths = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\outlook.EXE";
+
         public static void Stop()
         {
             foreach (Process process in Process.GetProcessesByName("outlook"))

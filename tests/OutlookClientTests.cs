@@ -11,8 +11,6 @@ namespace MailExport.Tests
     [Collection("Outlook")]
     public class OutlookClientTests
     {
-        const string appPaths = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\outlook.EXE";
-
         private readonly string _store = Outlook.NewStore();
 
         [Fact]
@@ -30,8 +28,8 @@ namespace MailExport.Tests
         [Fact]
         public void ConnectFailsWhenOutlookIsNotInstalled()
         {
-            string path = Registry.LocalMachine.OpenSubKey(appPaths).GetValue("Path").ToString();
-            Registry.LocalMachine.DeleteSubKey(appPaths);
+            string path = Registry.LocalMachine.OpenSubKey(Outlook.AppPaths).GetValue("Path").ToString();
+            Registry.LocalMachine.DeleteSubKey(Outlook.AppPaths);
             try
             {
                 NullReferenceException e = Assert.Throws<NullReferenceException>(() => new OutlookClient());
@@ -39,7 +37,7 @@ namespace MailExport.Tests
             }
             finally
             {
-                Registry.LocalMachine.CreateSubKey(appPaths).SetValue("Path", path);
+                Registry.LocalMachine.CreateSubKey(Outlook.AppPaths).SetValue("Path", path);
             }
         }
 

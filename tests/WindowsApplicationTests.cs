@@ -39,14 +39,15 @@ namespace MailExport.Tests
         [Fact]
         public void LaunchAppStartsAProgramRegisteredWithoutATrailingSeparator()
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\outlook.EXE", true);
+            RegistryKey key = Registry.LocalMachine.OpenSubKey(Outlook.AppPaths, true);
             string path = key.GetValue("Path").ToString();
             key.SetValue("Path", path.TrimEnd('/'));
             try
             {
                 Outlook.Stop();
-                Assert.True(new WindowsApplication("outlook").LaunchApp(true));
-                Assert.True(new WindowsApplication("outlook").AppRunning());
+                WindowsApplication app = new WindowsApplication("outlook");
+                Assert.True(app.LaunchApp(true));
+                Assert.True(app.AppRunning());
             }
             finally
             {
