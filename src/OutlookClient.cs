@@ -469,7 +469,7 @@ namespace MailExport
             {
                 Microsoft.Office.Interop.Outlook._MailItem objMail = null;
                 XmlDocument xmlD;
-                XmlNode xmlN, xmlN1;
+                XmlNode xmlN;
                 XmlNodeList xmlNL;
 
                 string strSubject, strBody, strAttachment, strToAddress, strExportFileName;
@@ -492,9 +492,8 @@ namespace MailExport
                 xmlN = xmlD.DocumentElement.ChildNodes.Item(1);
                 xmlNL = xmlN.ChildNodes;
                 xmlNL = xmlNL[0].ChildNodes;
-                foreach(XmlNode xmlN1_loopVariable in xmlNL)
+                foreach(XmlNode xmlN1 in xmlNL)
                 {
-                    xmlN1 = xmlN1_loopVariable;
                     ReportLine objReportLine = new ReportLine();
 
                     // Every attribute read below must exist. A missing one makes the Attributes
