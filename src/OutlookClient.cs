@@ -499,20 +499,20 @@ namespace MailExport
                     // Every attribute read below must exist. A missing one makes the Attributes
                     // indexer return null, and the Value access then throws, which aborts the
                     // whole batch.
-                    objReportLine.Code = xmlN1.Attributes["RecipientCode"].Value.ToString();
-                    strSubject = xmlN1.Attributes["Subject"].Value.ToString();  //subject to appear for the single part of the message
-                    strBody = xmlN1.Attributes["BodyMessage"].Value.ToString();  //message body for the single part of the mail with this recipient
-                    strAttachment = strExportFileName + xmlN1.Attributes["FileName"].Value.ToString();  //attachment that needs to be attached to this message
-                    strToAddress = xmlN1.Attributes["ToAddress"].Value.ToString();  //to address of this message
+                    objReportLine.Code = xmlN1.Attributes["RecipientCode"].Value;
+                    strSubject = xmlN1.Attributes["Subject"].Value;  //subject to appear for the single part of the message
+                    strBody = xmlN1.Attributes["BodyMessage"].Value;  //message body for the single part of the mail with this recipient
+                    strAttachment = strExportFileName + xmlN1.Attributes["FileName"].Value;  //attachment that needs to be attached to this message
+                    strToAddress = xmlN1.Attributes["ToAddress"].Value;  //to address of this message
                     // Splits on commas; each entry is trimmed below, so "a.pdf, b.pdf" gives
                     // "b.pdf". An empty attribute gives one empty entry, which resolves to the
                     // folder itself and fails File.Exists.
-                    arrAttachments = xmlN1.Attributes["SingleMsgAttachments"].Value.ToString().Split(',');  //a list of the single message attachments that are to be attached
+                    arrAttachments = xmlN1.Attributes["SingleMsgAttachments"].Value.Split(',');  //a list of the single message attachments that are to be attached
                     // Convert.ToBoolean accepts "True" or "False" in any letter case; any other
                     // text throws a FormatException and stops the batch.
-                    blnMainDocRequired = Convert.ToBoolean(xmlN1.Attributes["MainDocRequired"].Value.ToString());  //a flag to determine whether the main statement has to be attached before single message attachments will be added
-                    blnExport = Convert.ToBoolean(xmlN1.Attributes["ExportSuccess"].Value.ToString());  //a flag to determine if there were any errors during the generation of the customer PDF file
-                    failMessage = xmlN1.Attributes["FailureMessage"].Value.ToString();  //if the error flag is true the error message that accompanies it
+                    blnMainDocRequired = Convert.ToBoolean(xmlN1.Attributes["MainDocRequired"].Value);  //a flag to determine whether the main statement has to be attached before single message attachments will be added
+                    blnExport = Convert.ToBoolean(xmlN1.Attributes["ExportSuccess"].Value);  //a flag to determine if there were any errors during the generation of the customer PDF file
+                    failMessage = xmlN1.Attributes["FailureMessage"].Value;  //if the error flag is true the error message that accompanies it
                     blnMainFileAttachmentStatus = false;
                     blnAttachmentStatus = false;
                     objMail = (MailItem)_objOutlook.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem);
@@ -526,7 +526,7 @@ namespace MailExport
                     }
                     if (strBody != "")
                     {
-                        objMail.Body = xmlN1.Attributes["BodyMessage"].Value.ToString();
+                        objMail.Body = strBody;
                     }
                     else
                     {
@@ -537,7 +537,7 @@ namespace MailExport
                     // that it exists, and its display name is the bare FileName.
                     if (blnExport == true)
                     {
-                        objMail.Attachments.Add(strAttachment, OlAttachmentType.olByValue, (objMail.Body.Length + 1), xmlN1.Attributes["FileName"].Value.ToString());
+                        objMail.Attachments.Add(strAttachment, OlAttachmentType.olByValue, (objMail.Body.Length + 1), xmlN1.Attributes["FileName"].Value);
                         blnMainFileAttachmentStatus = true;
                         objReportLine.Exported = true;
                     }
