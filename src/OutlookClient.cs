@@ -472,16 +472,16 @@ namespace MailExport
                 XmlNode xmlN;
                 XmlNodeList xmlNL;
 
-                string strSubject, strBody, strAttachment, strToAddress, strExportFileName;
+                string strSubject, strBody, strAttachment, strToAddress, strExportFolder;
                 string failMessage;
                 string[] arrAttachments; //! array to hold all the single message attachments that need to be attached
                 bool blnExport, blnMainDocRequired;
                 bool blnMainFileAttachmentStatus, blnAttachmentStatus;
                 bool  blnValidEmail;
                 //need to find the actual path of the filename and the share
-                strExportFileName = fileInfoPath.Substring(0, (fileInfoPath.LastIndexOf("\\")+1));
+                strExportFolder = fileInfoPath.Substring(0, (fileInfoPath.LastIndexOf("\\")+1));
                        
-                // strExportFileName holds the description file's folder including its trailing
+                // strExportFolder holds the description file's folder including its trailing
                 // backslash; for example, a\b\info.xml gives a\b\. Every FileName and
                 // SingleMsgAttachments entry is resolved against this folder.
                 xmlD = new XmlDocument();
@@ -502,7 +502,7 @@ namespace MailExport
                     objReportLine.Code = xmlN1.Attributes["RecipientCode"].Value;
                     strSubject = xmlN1.Attributes["Subject"].Value;  //subject to appear for the single part of the message
                     strBody = xmlN1.Attributes["BodyMessage"].Value;  //message body for the single part of the mail with this recipient
-                    strAttachment = strExportFileName + xmlN1.Attributes["FileName"].Value;  //attachment that needs to be attached to this message
+                    strAttachment = strExportFolder + xmlN1.Attributes["FileName"].Value;  //attachment that needs to be attached to this message
                     strToAddress = xmlN1.Attributes["ToAddress"].Value;  //to address of this message
                     // Splits on commas; each entry is trimmed below, so "a.pdf, b.pdf" gives
                     // "b.pdf". An empty attribute gives one empty entry, which resolves to the
@@ -556,9 +556,9 @@ namespace MailExport
                             // Each entry is resolved against the export folder and skipped if the
                             // file is absent. Finding any one file sets blnAttachmentStatus, and
                             // the display name is the full path.
-                            if(System.IO.File.Exists(strExportFileName + arrAttachments[i]))
+                            if(System.IO.File.Exists(strExportFolder + arrAttachments[i]))
                             {
-                                objMail.Attachments.Add(strExportFileName + arrAttachments[i], OlAttachmentType.olByValue, (objMail.Body.Length + 1), (strExportFileName + arrAttachments[i]));
+                                objMail.Attachments.Add(strExportFolder + arrAttachments[i], OlAttachmentType.olByValue, (objMail.Body.Length + 1), (strExportFolder + arrAttachments[i]));
                                 blnAttachmentStatus = true;
                             }
                         }
