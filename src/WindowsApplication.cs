@@ -65,7 +65,7 @@ namespace MailExport
             RegistryKey rk;
             // The key is HKLM\...\App Paths\<name>.EXE; a missing key returns null and leaves
             // installPath empty.
-            rk = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\" + _name + ".EXE");
+            rk = Registry.LocalMachine.OpenSubKey(windowsSoftware + "\\App Paths\\" + _name + ".EXE");
             if (!(rk == null))
             {
                  installPath = rk.GetValue("Path", "").ToString();
@@ -174,7 +174,7 @@ namespace MailExport
                 }
                 else
                 {
-                    Process processTemp = Process.Start(pi);
+                    Process.Start(pi);
                 }
                 return true;
             }
